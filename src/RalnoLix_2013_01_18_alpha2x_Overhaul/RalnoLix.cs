@@ -67,9 +67,9 @@ namespace Generic
                 boolLogging = true;
             }
 
-            if (System.IO.Directory.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Logs"))
+            if (System.IO.Directory.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Logs"))
             {
-                strLogFileName = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Logs\\ixnetro_replacement.log";
+                strLogFileName = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Logs" + Path.DirectorySeparatorChar + "ixnetro_replacement.log";
             }
             else
             {
@@ -236,12 +236,12 @@ namespace Generic
 
             //--------------------------------------------------------------------
             // Check that the temporary directory exists and if not create it
-            System.IO.Directory.CreateDirectory(Environment.GetEnvironmentVariable("temp") + "\\ixnetro_replacement");
-            if (!(System.IO.Directory.Exists(Environment.GetEnvironmentVariable("temp") + "\\ixnetro_replacement")))
+            System.IO.Directory.CreateDirectory(Environment.GetEnvironmentVariable("temp") + Path.DirectorySeparatorChar + "ixnetro_replacement");
+            if (!(System.IO.Directory.Exists(Environment.GetEnvironmentVariable("temp") + Path.DirectorySeparatorChar + "ixnetro_replacement")))
             {
                 if (boolLogging)
                 {
-                    myLogFile.Logfile(strLogFileName, "...ERROR - Failed to find the temporary directory: " + Environment.GetEnvironmentVariable("temp") + "\\ixnetro_replacement");
+                    myLogFile.Logfile(strLogFileName, "...ERROR - Failed to find the temporary directory: " + Environment.GetEnvironmentVariable("temp") + Path.DirectorySeparatorChar + "ixnetro_replacement");
                     myLogFile.Logfile(strLogFileName, "################################### Finished IXNETRO Replacement #####################################");
                 }
                 Environment.Exit(1);
@@ -251,7 +251,7 @@ namespace Generic
 
             //--------------------------------------------------------------------
             // Fix the filename/path
-            strFilenamePath = args[args.Length - 1].Replace("/", "\\"); // Make sure correct slashes are being used
+            strFilenamePath = args[args.Length - 1].Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar); // Make sure correct slashes are being used
             strFilenamePath = strFilenamePath.Replace("\"", "");    // remove any quotes around the path
             //--------------------------------------------------------------------
 
@@ -505,13 +505,13 @@ namespace Generic
             //--------------------------------------------------------------------
             // Let's get some information about to movie from ffmpeg.exe
             strFilenamePathWorkingCopy = strFilenamePath;
-            arrFilename = strFilenamePathWorkingCopy.Split('\\');
+            arrFilename = strFilenamePathWorkingCopy.Split(Path.DirectorySeparatorChar);
             if (string.IsNullOrEmpty(strOutputPath))
             {
                 strMoviePath = arrFilename[0];
                 for (intLoop = 1; intLoop <= arrFilename.Length - 2; intLoop++)
                 {
-                    strMoviePath = strMoviePath + @"\" + arrFilename[intLoop];
+                    strMoviePath = strMoviePath + Path.DirectorySeparatorChar + arrFilename[intLoop];
                 }
             }
             else
@@ -552,7 +552,7 @@ namespace Generic
                 return;
             }
 
-            strThumbnailFilename = strMoviePath + "\\" + strMovieFilenameWithoutExtension;
+            strThumbnailFilename = strMoviePath + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension;
 
             if (System.IO.File.Exists(strThumbnailFilename + strSuffix))
             {
@@ -567,44 +567,44 @@ namespace Generic
             if (string.IsNullOrEmpty(strOutputPath))
             {
                 // Check if there is already an automatic thumbnail for this movie
-                if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\TV\\Recorded\\" + strMovieFilenameWithoutExtension + ".jpg"))
+                if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "TV" + Path.DirectorySeparatorChar + "Recorded" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + ".jpg"))
                 {
                     if (boolDebug)
                     {
-                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\TV\\Recorded\\" + strMovieFilenameWithoutExtension + ".jpg");
+                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "TV" + Path.DirectorySeparatorChar + "Recorded" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + ".jpg");
                     }
 
                     return;
                 }
 
                 // Check if there is already an automatic thumbnail for this movie
-                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\TV\\Recorded\\" + strMovieFilenameWithoutExtension + strSuffix))
+                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "TV" + Path.DirectorySeparatorChar + "Recorded" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + strSuffix))
                 {
                     if (boolDebug)
                     {
-                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\TV\\Recorded\\" + strMovieFilenameWithoutExtension + strSuffix);
+                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "TV" + Path.DirectorySeparatorChar + "Recorded" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + strSuffix);
                     }
 
                     return;
                 }
 
                 // Check if there is already an automatic thumbnail for this movie
-                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\videos\\" + strMovieFilenameWithoutExtension + ".jpg"))
+                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "videos" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + ".jpg"))
                 {
                     if (boolDebug)
                     {
-                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\Videos\\" + strMovieFilenameWithoutExtension + ".jpg");
+                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "Videos" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + ".jpg");
                     }
 
                     return;
                 }
 
                 // Check if there is already an automatic thumbnail for this movie
-                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\videos\\" + strMovieFilenameWithoutExtension + strSuffix))
+                else if (System.IO.File.Exists(Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "videos" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + strSuffix))
                 {
                     if (boolDebug)
                     {
-                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\Team Mediaportal\\Mediaportal\\Thumbs\\Videos\\" + strMovieFilenameWithoutExtension + strSuffix);
+                        myLogFile.Logfile(strLogFileName, strIndent + "......Aborting Process - Thumbnail already exists: " + Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + Path.DirectorySeparatorChar + "Team Mediaportal" + Path.DirectorySeparatorChar + "Mediaportal" + Path.DirectorySeparatorChar + "Thumbs" + Path.DirectorySeparatorChar + "Videos" + Path.DirectorySeparatorChar + strMovieFilenameWithoutExtension + strSuffix);
                     }
 
                     return;
@@ -621,7 +621,7 @@ namespace Generic
                 myLogFile.Logfile(strLogFileName, strIndent + "...Extracting details about the movie using FFMpeg");
             }
 
-            strFFMpegOutputFilename = Environment.GetEnvironmentVariable("TEMP") + "\\ixnetro_replacement\\ixnetro_replacement." + strMovieFilenameWithoutExtension + ".FFmpeg.output";
+            strFFMpegOutputFilename = Environment.GetEnvironmentVariable("TEMP") + Path.DirectorySeparatorChar + "ixnetro_replacement" + Path.DirectorySeparatorChar + "ixnetro_replacement." + strMovieFilenameWithoutExtension + ".FFmpeg.output";
             if (!(MovieDetails_FFMpeg(strCurrentLocation, strFilenamePath, strFFMpegOutputFilename, boolDebug, strLogFileName, strIndent, ref intVideoWidth, ref intVideoHeight, ref intMovieLength, ref procPriority)))
             {
                 if (boolDebug)
@@ -827,7 +827,7 @@ namespace Generic
                     intCounter += 1;
 
                     // Generate a frame grab
-                    strFrameFilename = Environment.GetEnvironmentVariable("temp") + "\\ixnetro_replacement\\ixnetro_replacement." + strMovieFilenameWithoutExtension + "_" + intCounter + ".jpg";
+                    strFrameFilename = Environment.GetEnvironmentVariable("temp") + Path.DirectorySeparatorChar + "ixnetro_replacement" + Path.DirectorySeparatorChar + "ixnetro_replacement." + strMovieFilenameWithoutExtension + "_" + intCounter + ".jpg";
 
                     if (boolDebug)
                     {
@@ -1463,7 +1463,7 @@ namespace Generic
 
             try
             {
-                strFrameFilename = Environment.GetEnvironmentVariable("temp") + "\\ixnetro_replacement\\ixnetro_replacement." + strFilenamewithoutExtension + "_" + intCounter + ".jpg";
+                strFrameFilename = Environment.GetEnvironmentVariable("temp") + Path.DirectorySeparatorChar + "ixnetro_replacement" + Path.DirectorySeparatorChar + "ixnetro_replacement." + strFilenamewithoutExtension + "_" + intCounter + ".jpg";
                 ShellProcess_Class myShellProcess = new ShellProcess_Class();
                 do
                 {

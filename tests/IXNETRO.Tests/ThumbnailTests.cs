@@ -1,0 +1,30 @@
+namespace IXNETRO.Tests;
+
+public class ThumbnailTests
+{
+    [Fact]
+    public void OneMovieGetsItsThumbnailBesideIt()
+    {
+        using var sandbox = new Sandbox();
+        var movie = sandbox.Movie("clip.mp4", "testsrc=s=320x240:r=1:d=60");
+
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", "-w", "640", movie));
+
+        Assert.Equal("640x480", Sandbox.Size(Path.Combine(sandbox.Movies, "clip_s.jpg")));
+        Assert.Empty(Directory.GetFiles(Path.Combine(sandbox.Temp, "ixnetro_replacement")));
+    }
+
+    [Fact]
+    public void BatchWalksTheFolderAndItsSubfolders()
+    {
+        using var sandbox = new Sandbox();
+        sandbox.Movie("a.mp4", "testsrc=s=320x240:r=1:d=60");
+        sandbox.Movie("sub/b.avi", "testsrc=s=320x240:r=1:d=60");
+        File.WriteAllText(Path.Combine(sandbox.Movies, "notes.txt"), "not a movie");
+        var output = Path.Combine(sandbox.Root, "out");
+
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "1", "-O", output, "-o", "_t.jpg", sandbox.Movies));
+
+        Assert.Equal(new[] { "a_t.jpg", "b_t.jpg" }, Directory.GetFiles(output).Select(Path.GetFileName).Order());
+    }
+}
