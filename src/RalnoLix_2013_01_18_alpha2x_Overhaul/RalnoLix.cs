@@ -255,6 +255,19 @@ namespace Generic
             strFilenamePath = strFilenamePath.Replace("\"", "");    // remove any quotes around the path
             //--------------------------------------------------------------------
 
+            // Check if the skip positions have been overridden by a registry setting
+            intRegistryOverrideBegin = RegistryGetOverrideBegin();
+            if (intRegistryOverrideBegin > 0)
+            {
+                intBegin = intRegistryOverrideBegin;
+            }
+
+            intRegistryOverrideEnd = RegistryGetOverrideEnd();
+            if (intRegistryOverrideEnd > 0)
+            {
+                intEnd = intRegistryOverrideEnd;
+            }
+
             if (boolLogging)
             {
                 myLogFile.Logfile(strLogFileName, "Commandline arguments: " + strCommandline);
@@ -277,10 +290,8 @@ namespace Generic
                 }
 
                 // Check if the skip position has been overridden by a registry setting
-                intRegistryOverrideBegin = RegistryGetOverrideBegin();
                 if (intRegistryOverrideBegin > 0)
                 {
-                    intBegin = intRegistryOverrideBegin;
                     myLogFile.Logfile(strLogFileName, "Skip beginning position (specified in the registry): " + intBegin);
                 }
                 else
@@ -289,10 +300,8 @@ namespace Generic
                 }
 
                 // Check if the skip position has been overridden by a registry setting
-                intRegistryOverrideEnd = RegistryGetOverrideEnd();
                 if (intRegistryOverrideEnd > 0)
                 {
-                    intEnd = intRegistryOverrideEnd;
                     myLogFile.Logfile(strLogFileName, "Skip end position (specified in the registry): " + intEnd);
                 }
                 else

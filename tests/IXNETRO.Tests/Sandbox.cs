@@ -60,7 +60,7 @@ public sealed class Sandbox : IDisposable
 
     // The red, green and blue of one pixel.
     public static byte[] Pixel(string image, int x, int y) =>
-        FFmpeg("ffmpeg", "-v", "error", "-i", image, "-vf", $"crop=1:1:{x}:{y}", "-f", "rawvideo", "-pix_fmt", "rgb24", "-");
+        FFmpeg("ffmpeg", "-v", "error", "-i", image, "-vf", $"format=rgb24,crop=1:1:{x}:{y}", "-f", "rawvideo", "-pix_fmt", "rgb24", "-");
 
     static byte[] FFmpeg(string program, params string[] args)
     {
