@@ -1396,7 +1396,7 @@ namespace Generic
 
             System.Console.WriteLine("     Advanced features:");
             System.Console.WriteLine("                 To enable logging/debug - Either create a file called");
-            System.Console.WriteLine("                     ixnetro_replacement.debug in the IXNETRO.EXE directory or");
+            System.Console.WriteLine("                     ixnetro.debug in the IXNETRO.EXE directory or");
             System.Console.WriteLine("                     create the following HKCU\\Software\\IXNETRO\\debug and set");
             System.Console.WriteLine("                     it to \"1\"(REG_SZ)");
             System.Console.WriteLine("");
@@ -1412,11 +1412,11 @@ namespace Generic
             System.Console.WriteLine("");
             System.Console.WriteLine("                 To change the aspect ratio mode from being thumbnail");
             System.Console.WriteLine("                     based to tile based, create the following");
-            System.Console.WriteLine("                     HKCU\\Software\\IXNETRO\\keetilear and set it to");
+            System.Console.WriteLine("                     HKCU\\Software\\IXNETRO\\keeptilear and set it to");
             System.Console.WriteLine("                     it to \"1\"(REG_SZ)");
             System.Console.WriteLine("");
             System.Console.WriteLine("                 To change the JPEG/Thumbnail quality, create the");
-            System.Console.WriteLine("                     following HKCU\\Software\\IXNETRO\\thumbnailquaity");
+            System.Console.WriteLine("                     following HKCU\\Software\\IXNETRO\\thumbnailquality");
             System.Console.WriteLine("                     and set it to a value between \"1\" and \"100\" (REG_SZ)");
             System.Console.WriteLine("");
             System.Console.WriteLine("                 To change the thumbnail size (where one is not");
@@ -1432,7 +1432,7 @@ namespace Generic
             System.Console.WriteLine("");
             System.Console.WriteLine("                 To specify a black border between the tiles of");
             System.Console.WriteLine("                     the thumbnail, create the following key");
-            System.Console.WriteLine("                     HKCU\\Software\\IXNETRO\\externalborder and");
+            System.Console.WriteLine("                     HKCU\\Software\\IXNETRO\\internalborder and");
             System.Console.WriteLine("                     set it to the required width of pixels (REG_SZ)");
             System.Console.WriteLine("");
             System.Console.WriteLine("                 To specify the maximum permissible thumbnail width");
