@@ -27,4 +27,36 @@ public class ThumbnailTests
 
         Assert.Equal(new[] { "a_t.jpg", "b_t.jpg" }, Directory.GetFiles(output).Select(Path.GetFileName).Order());
     }
+
+    [Fact]
+    public void ExistingThumbnailsAreKept()
+    {
+        using var sandbox = new Sandbox();
+        var beside = sandbox.Movie("beside.mp4", "testsrc=s=320x240:r=1:d=60");
+        var thumbnail = Path.Combine(sandbox.Movies, "beside_s.jpg");
+        File.WriteAllText(thumbnail, "kept");
+        var known = sandbox.Movie("known.mp4", "testsrc=s=320x240:r=1:d=60");
+        var videos = Directory.CreateDirectory(Path.Combine(sandbox.MediaPortal, "Thumbs", "videos")).FullName;
+        File.WriteAllText(Path.Combine(videos, "known.jpg"), "kept");
+
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", beside));
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", known));
+
+        Assert.Equal("kept", File.ReadAllText(thumbnail));
+        Assert.False(File.Exists(Path.Combine(sandbox.Movies, "known_s.jpg")));
+    }
+
+    [Fact]
+    public void ShortMoviesAndOtherFilesAreLeftAlone()
+    {
+        using var sandbox = new Sandbox();
+        var shortMovie = sandbox.Movie("short.mp4", "testsrc=s=320x240:r=1:d=20");
+        var notes = Path.Combine(sandbox.Movies, "notes.txt");
+        File.WriteAllText(notes, "not a movie");
+
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", shortMovie));
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", notes));
+
+        Assert.Equal(new[] { notes, shortMovie }, Directory.GetFiles(sandbox.Movies).Order());
+    }
 }
