@@ -1258,7 +1258,7 @@ namespace Generic
                     // Grab the Resolution
                     if ((strLine.IndexOf("Stream ") > -1) & (strLine.IndexOf("Video:") > -1) & (strLine.IndexOf(",") > -1))
                     {
-                        arrResolution = strLine.Split(',');
+                        arrResolution = System.Text.RegularExpressions.Regex.Replace(strLine, @"\([^)]*\)", "").Split(','); // details in brackets, such as "(tv, progressive)", hold commas too
                         if (arrResolution.Length < 2)
                         {
                             if (boolDebug)

@@ -15,6 +15,18 @@ public class ThumbnailTests
     }
 
     [Fact]
+    public void WithoutAWidthTheThumbnailTakesTheMoviesSize()
+    {
+        using var sandbox = new Sandbox();
+        // ffmpeg describes this stream as "yuv420p(tv, progressive), 320x180"
+        var movie = sandbox.Movie("clip.mkv", "testsrc=s=320x180:r=1:d=60");
+
+        Assert.Equal(0, sandbox.Run("-c", "2", "-r", "2", movie));
+
+        Assert.Equal("320x180", Sandbox.Size(Path.Combine(sandbox.Movies, "clip_s.jpg")));
+    }
+
+    [Fact]
     public void BatchWalksTheFolderAndItsSubfolders()
     {
         using var sandbox = new Sandbox();
