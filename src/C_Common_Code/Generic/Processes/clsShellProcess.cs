@@ -101,6 +101,10 @@ namespace Generic
                         }
                     }
                 }
+                if (objProcess.HasExited)
+                {
+                    objProcess.WaitForExit();
+                }
                 objProcess.Close();
                 objProcess.Dispose();
                 objProcess = null;
