@@ -5,7 +5,7 @@ namespace IXNETRO.Tests;
 // One run's own temp, HOME (its own Mono registry) and ALLUSERSPROFILE folders, and the built IXNETRO.exe run under mono in them.
 public sealed class Sandbox : IDisposable
 {
-    public static readonly string Built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/RalnoLix_2013_01_18_alpha2x_Overhaul/bin",
+    public static readonly string Built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/IXNETRO/bin",
         new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name, "net48/IXNETRO.exe"));
 
     public string Program = Built;

@@ -9,7 +9,7 @@ using System.Diagnostics;
 
 namespace Generic
 {
-    class RalnoLix
+    class Program
     {
         static LogFile_Class myLogFile = new LogFile_Class();
         private static string strCurrentLocation = "";
