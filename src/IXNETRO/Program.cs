@@ -458,11 +458,11 @@ namespace Generic
             int intLoop = 0; // Used for rows
             int intLoop1 = 0; // Used for columns
 
-            int intOverride2;
-            int intOverride;
-            int intExternalBorderLeft;
-            int intExternalBorderTop;
-            int intBorderHeight;
+            int intDrawPositionY;
+            int intDrawPositionX;
+            int intTotalBorderWidth;
+            int intTotalBorderHeight;
+            int intThumbHeight;
 
             Decimal decAspectRatio = 0;
 
@@ -725,12 +725,12 @@ namespace Generic
             }
 
             // Work out all the external and internal border sizes
-            intExternalBorderLeft = (intExternalBorder * 2) + (intInternalBorder * (intColumns - 1));
-            intExternalBorderTop = (intExternalBorder * 2) + (intInternalBorder * (intRows - 1));
+            intTotalBorderWidth = (intExternalBorder * 2) + (intInternalBorder * (intColumns - 1));
+            intTotalBorderHeight = (intExternalBorder * 2) + (intInternalBorder * (intRows - 1));
 
             // Set the initial image drawing position
-            intOverride = intExternalBorder; // x draw position
-            intOverride2 = intExternalBorder;// y draw position
+            intDrawPositionX = intExternalBorder; // x draw position
+            intDrawPositionY = intExternalBorder;// y draw position
 
             // If the thumbnail width is 0, we should use the width of the source video
             if (intThumbWidth == 0)
@@ -745,7 +745,7 @@ namespace Generic
             // if the thumbnail width is -1, determine the exact width required (including external borders), and iused that
             if (intThumbWidth == -1)
             {
-                intThumbWidth = intExternalBorderLeft + (intVideoWidth * intColumns);
+                intThumbWidth = intTotalBorderWidth + (intVideoWidth * intColumns);
             }
 
             if (intMaxThumbWidth > 0)
@@ -764,7 +764,7 @@ namespace Generic
             decAspectRatio = (Decimal)intVideoWidth / (Decimal)intVideoHeight;
             
             // Calculate the thumb tile width
-            intTileWidth = Convert.ToInt32(Math.Ceiling((Decimal)(intThumbWidth - intExternalBorderLeft) / intColumns));
+            intTileWidth = Convert.ToInt32(Math.Ceiling((Decimal)(intThumbWidth - intTotalBorderWidth) / intColumns));
 
             if (boolKeepTileAR)
             {
@@ -772,29 +772,29 @@ namespace Generic
                 intTileHeight = Convert.ToInt32(Math.Ceiling(intTileWidth / decAspectRatio));
 
                 // Calculate the thumbnail height
-                intBorderHeight = (intTileHeight * intRows) + intExternalBorderTop;
+                intThumbHeight = (intTileHeight * intRows) + intTotalBorderHeight;
             } 
             else
             {
                 // Calculate the thumbnail height
                 if (intThumbWidth == intVideoWidth)
                 {
-                    intBorderHeight = intVideoHeight;
+                    intThumbHeight = intVideoHeight;
                 }
                 else
                 {
-                    intBorderHeight = (int)((Decimal)intThumbWidth / decAspectRatio);
+                    intThumbHeight = (int)((Decimal)intThumbWidth / decAspectRatio);
                 }
 
                 // Calculate the tileheight
-                intTileHeight = Convert.ToInt32(Math.Ceiling((Decimal)(intBorderHeight - intExternalBorderTop) / intRows));                
+                intTileHeight = Convert.ToInt32(Math.Ceiling((Decimal)(intThumbHeight - intTotalBorderHeight) / intRows));                
             }
 
             if (boolDebug)
             {
                 myLogFile.Logfile(strLogFileName, strIndent + "......Thumb dimensions:");
                 myLogFile.Logfile(strLogFileName, strIndent + ".........Width: " + intThumbWidth);
-                myLogFile.Logfile(strLogFileName, strIndent + ".........Heigth:" + intBorderHeight);
+                myLogFile.Logfile(strLogFileName, strIndent + ".........Heigth:" + intThumbHeight);
                 myLogFile.Logfile(strLogFileName, strIndent + "......Tile dimensions:");
                 myLogFile.Logfile(strLogFileName, strIndent + ".........Width: " + intTileWidth);
                 myLogFile.Logfile(strLogFileName, strIndent + ".........Height:" + intTileHeight);
@@ -813,7 +813,7 @@ namespace Generic
             }
 
             // Create a canvas
-            Bitmap bmpCanvasImage = new Bitmap(intThumbWidth, intBorderHeight);
+            Bitmap bmpCanvasImage = new Bitmap(intThumbWidth, intThumbHeight);
             Graphics gCanvas = System.Drawing.Graphics.FromImage(bmpCanvasImage);
             gCanvas.Clear(Color.Black);
             gCanvas.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
@@ -857,7 +857,7 @@ namespace Generic
 
                     // Insert the frame grabbed image ino the thumbnail canvas and save. Delete the frame image to keep things tidy.
                     Bitmap bmpGrabbedImage = new Bitmap(strFrameFilename);
-                    gCanvas.DrawImage(bmpGrabbedImage, new Point(intOverride, intOverride2));
+                    gCanvas.DrawImage(bmpGrabbedImage, new Point(intDrawPositionX, intDrawPositionY));
                     bmpGrabbedImage.Dispose();
                     bmpGrabbedImage = null;
 
@@ -890,12 +890,12 @@ namespace Generic
                     }
 
                     // Increment the horizontal position of the border tile
-                    intOverride = intOverride + intTileWidth + intInternalBorder;
+                    intDrawPositionX = intDrawPositionX + intTileWidth + intInternalBorder;
                 }
 
                 // Reset the horizontal position in case we are jumping to a new row
-                intOverride = intExternalBorder;
-                intOverride2 = intOverride2 + intTileHeight + intInternalBorder;
+                intDrawPositionX = intExternalBorder;
+                intDrawPositionY = intDrawPositionY + intTileHeight + intInternalBorder;
             }
 
 
@@ -1193,14 +1193,14 @@ namespace Generic
                 return false;
             }
         }
-        private static string ReadRegistry(string strRegistryKey)
+        private static string ReadRegistry(string strValueName)
         {
             try
             {
                 RegistryKey objKey = null;
                 string RegistryValue = null;
                 objKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\IXNETRO", true);
-                RegistryValue = Convert.ToString(objKey.GetValue(strRegistryKey, "0")).ToUpper();
+                RegistryValue = Convert.ToString(objKey.GetValue(strValueName, "0")).ToUpper();
                 objKey.Close();
                 return RegistryValue;
             }
