@@ -442,7 +442,6 @@ namespace Generic
             string strMovieFilename = "";
             string strMoviePath = "";
             string strMovieFilenameWithoutExtension = "";
-            string strFilenamePathWorkingCopy = "";
             string[] arrFilename;
             string strFFMpegOutputFilename = "";
 
@@ -513,8 +512,7 @@ namespace Generic
 
             //--------------------------------------------------------------------
             // Let's get some information about to movie from ffmpeg.exe
-            strFilenamePathWorkingCopy = strFilenamePath;
-            arrFilename = strFilenamePathWorkingCopy.Split(Path.DirectorySeparatorChar);
+            arrFilename = strFilenamePath.Split(Path.DirectorySeparatorChar);
             if (string.IsNullOrEmpty(strOutputPath))
             {
                 strMoviePath = arrFilename[0];
@@ -761,7 +759,7 @@ namespace Generic
             }
 
             // Calculate the aspect ratio of the source video
-            decAspectRatio = (Decimal)intVideoWidth / (Decimal)intVideoHeight;
+            decAspectRatio = (Decimal)intVideoWidth / intVideoHeight;
             
             // Calculate the thumb tile width
             intTileWidth = Convert.ToInt32(Math.Ceiling((Decimal)(intThumbWidth - intTotalBorderWidth) / intColumns));
@@ -921,9 +919,8 @@ namespace Generic
             if (longJPEGQuality != -1)
             {
                 ImageCodecInfo jpegEncoder = GetEncoderInfo("image/jpeg");
-                System.Drawing.Imaging.Encoder Qualityvalue = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters encoderParams = new EncoderParameters(1);
-                EncoderParameter encoderParam = new EncoderParameter(Qualityvalue, longJPEGQuality);
+                EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, longJPEGQuality);
 
                 encoderParams.Param[0] = encoderParam;
 
